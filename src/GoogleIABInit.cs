@@ -1,0 +1,20 @@
+using UnityEngine;
+
+public class GoogleIABInit : MonoBehaviour {
+
+	public GoogleIABInit() {
+	}
+
+	
+	// Use this for initialization
+	void Start () {
+		
+		Debug.Log("GoogleIABEventListener  start  call query items");
+		
+		GoogleIAB.init("YOUR_GOOGLE_PLAY_PUBLIC_KEY");
+	}
+	
+	// Update is called once per frame
+	void Update () {
+	}
+}
