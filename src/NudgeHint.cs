@@ -707,6 +707,11 @@ public class SkillManager : MonoBehaviour {
 	}
 
 	public void DisplayQueue() {
+		string text = "";
+		foreach ( int i in _queue ) {
+			text += i + " ";
+		}
+		Debug.Log( "SkillManager queue: " + text );
 	}
 	
 	public bool CheckSkillsEx() {
@@ -757,6 +762,20 @@ public class SkillManager : MonoBehaviour {
 	}
 	
 	public void InvokeSkill(int skillID) {
+		GameObject prefab = null;
+		switch ( skillID ) {
+		case 1: prefab = skillEffectFirePrefab; break;
+		case 2: prefab = skillEffectWaterPrefab; break;
+		case 3: prefab = skillEffectWoodPrefab; break;
+		case 4: prefab = skillEffectStonePrefab; break;
+		case 5: prefab = skillEffectMetalPrefab; break;
+		case 6: prefab = skillEffectBlackPrefab; break;
+		case 7: prefab = skillEffectWhitePrefab; break;
+		}
+		if ( prefab == null )
+			return;
+		GameObject effect = (GameObject)Instantiate( prefab );
+		effect.transform.parent = transform;
 	}
 	#endregion
 	
