@@ -100,7 +100,7 @@ namespace ChartboostSDK
 				didFailToLoadInterstitial?.Invoke(location, CBImpressionError.NoAdFound);
 				return;
 			}
-			Debug.Log("Chartboost interstitial shown at " + location);
+			Debug.Log("Chartboost interstitial shown");
 			didDisplayInterstitial?.Invoke(location);
 			didCloseInterstitial?.Invoke(location);
 		}
@@ -108,7 +108,7 @@ namespace ChartboostSDK
 		// The reward a video grants is set on the network's dashboard; none is set here.
 		public static void showRewardedVideo(CBLocation location)
 		{
-			Debug.Log("Chartboost rewarded video shown at " + location);
+			Debug.Log("Chartboost rewarded video shown");
 			didDisplayRewardedVideo?.Invoke(location);
 			didCompleteRewardedVideo?.Invoke(location, 0);
 			didCloseRewardedVideo?.Invoke(location);

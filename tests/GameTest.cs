@@ -89,15 +89,20 @@ public abstract class GameTest : IDisposable
 	}
 
 	/// <summary>
-	/// Plays moves on a settled board until the stage shows its result.
+	/// Plays moves on a settled board until done.
 	/// </summary>
-	protected static void PlayUntilResult()
+	protected static void PlayUntil(Func<bool> done)
 	{
 		FramesUntil(() => {
 			if (!Game.IsBoardSettled() || !PlayOneMove()) {
 				Engine.Frame();
 			}
-			return GameView.GetInstance().resultText != null;
+			return done();
 		});
+	}
+
+	protected static void PlayUntilResult()
+	{
+		PlayUntil(() => GameView.GetInstance().resultText != null);
 	}
 }
