@@ -24,47 +24,18 @@ public class GoogleSkuInfo
 	public string price;
 }
 
+// The plug-in's events, kept as delegate fields so that GoogleIAB below can raise them.
 public static class GoogleIABManager
 {
-	public static event Action billingSupportedEvent;
-	public static event Action<string> billingNotSupportedEvent;
-	public static event Action<List<GooglePurchase>, List<GoogleSkuInfo>> queryInventorySucceededEvent;
-	public static event Action<string> queryInventoryFailedEvent;
-	public static event Action<string, string> purchaseCompleteAwaitingVerificationEvent;
-	public static event Action<GooglePurchase> purchaseSucceededEvent;
-	public static event Action<string> purchaseFailedEvent;
-	public static event Action<GooglePurchase> consumePurchaseSucceededEvent;
-	public static event Action<string> consumePurchaseFailedEvent;
-
-	internal static void BillingSupported()
-	{
-		billingSupportedEvent?.Invoke();
-	}
-
-	internal static void QueryInventorySucceeded(List<GooglePurchase> purchases, List<GoogleSkuInfo> skus)
-	{
-		queryInventorySucceededEvent?.Invoke(purchases, skus);
-	}
-
-	internal static void PurchaseSucceeded(GooglePurchase purchase)
-	{
-		purchaseSucceededEvent?.Invoke(purchase);
-	}
-
-	internal static void PurchaseFailed(string error)
-	{
-		purchaseFailedEvent?.Invoke(error);
-	}
-
-	internal static void ConsumePurchaseSucceeded(GooglePurchase purchase)
-	{
-		consumePurchaseSucceededEvent?.Invoke(purchase);
-	}
-
-	internal static void ConsumePurchaseFailed(string error)
-	{
-		consumePurchaseFailedEvent?.Invoke(error);
-	}
+	public static Action billingSupportedEvent;
+	public static Action<string> billingNotSupportedEvent;
+	public static Action<List<GooglePurchase>, List<GoogleSkuInfo>> queryInventorySucceededEvent;
+	public static Action<string> queryInventoryFailedEvent;
+	public static Action<string, string> purchaseCompleteAwaitingVerificationEvent;
+	public static Action<GooglePurchase> purchaseSucceededEvent;
+	public static Action<string> purchaseFailedEvent;
+	public static Action<GooglePurchase> consumePurchaseSucceededEvent;
+	public static Action<string> consumePurchaseFailedEvent;
 }
 
 public static class GoogleIAB
@@ -75,7 +46,7 @@ public static class GoogleIAB
 
 	public static void init(string publicKey)
 	{
-		GoogleIABManager.BillingSupported();
+		GoogleIABManager.billingSupportedEvent?.Invoke();
 	}
 
 	public static void queryInventory(string[] skus)
@@ -88,30 +59,30 @@ public static class GoogleIAB
 			info.price = "";
 			infos.Add(info);
 		}
-		GoogleIABManager.QueryInventorySucceeded(new List<GooglePurchase>(), infos);
+		GoogleIABManager.queryInventorySucceededEvent?.Invoke(new List<GooglePurchase>(), infos);
 	}
 
 	public static void purchaseProduct(string sku)
 	{
 		if (!Paid) {
-			GoogleIABManager.PurchaseFailed("payment declined: " + sku);
+			GoogleIABManager.purchaseFailedEvent?.Invoke("payment declined: " + sku);
 			return;
 		}
 		_owned.Add(sku);
 		GooglePurchase purchase = new GooglePurchase();
 		purchase.productId = sku;
-		GoogleIABManager.PurchaseSucceeded(purchase);
+		GoogleIABManager.purchaseSucceededEvent?.Invoke(purchase);
 	}
 
 	public static void consumeProduct(string sku)
 	{
 		if (!_owned.Remove(sku)) {
-			GoogleIABManager.ConsumePurchaseFailed("item not owned: " + sku);
+			GoogleIABManager.consumePurchaseFailedEvent?.Invoke("item not owned: " + sku);
 			return;
 		}
 		GooglePurchase purchase = new GooglePurchase();
 		purchase.productId = sku;
-		GoogleIABManager.ConsumePurchaseSucceeded(purchase);
+		GoogleIABManager.consumePurchaseSucceededEvent?.Invoke(purchase);
 	}
 }
 

@@ -6,15 +6,23 @@ using Xunit;
 
 public class ResultTests : GameTest
 {
-	[Fact]
-	public void AFourRunLeavesARowPowerWhoseBlastClearsTheRow()
+	/// <summary>
+	/// On a striped stage-1 board, lines up that many 1s from (8,0) and matches them.
+	/// </summary>
+	private static void MatchOnesAlongRowEight(int length)
 	{
 		Scene.StartStage(1);
 		SetStripedBoard();
-		for (int y = 0; y < 4; y++) {
+		for (int y = 0; y < length; y++) {
 			SetType(8, y, 1);
 		}
 		Assert.True(Game.CheckDisappearAll());
+	}
+
+	[Fact]
+	public void AFourRunLeavesARowPowerWhoseBlastClearsTheRow()
+	{
+		MatchOnesAlongRowEight(4);
 		Assert.Equal(GameCube.POWER_ROW, Cube(8, 0).PowerType);
 		Assert.False(Cube(8, 0).Destroying);
 		FramesUntil(() => Game.IsBoardSettled());
@@ -31,12 +39,7 @@ public class ResultTests : GameTest
 	[Fact]
 	public void ASwappedSuperBombClearsTheOtherCubesType()
 	{
-		Scene.StartStage(1);
-		SetStripedBoard();
-		for (int y = 0; y < 5; y++) {
-			SetType(8, y, 1);
-		}
-		Assert.True(Game.CheckDisappearAll());
+		MatchOnesAlongRowEight(5);
 		Assert.True(Cube(8, 0).IsPowerSuperBomb());
 		FramesUntil(() => Game.IsBoardSettled());
 
