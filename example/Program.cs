@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
+using System.Reflection;
 using System.Threading;
 using ChartboostSDK;
 using UnityEngine;
@@ -13,10 +14,12 @@ public static class Program
 {
 	private const string USAGE = "commands: swap x1 y1 x2 y2 | wait N | board | stage N | buy METHOD | interstitial | video | quit";
 
-	public static void Main(string[] args)
+	public static int Main(string[] args)
 	{
 		Scene.Build(1080, 1920);
-		Scene.StartStage(args.Length > 0 ? int.Parse(args[0]) : 1);
+		if (!Scene.StartStage(args.Length > 0 ? int.Parse(args[0]) : 1)) {
+			return 1;
+		}
 		ConcurrentQueue<string> input = new ConcurrentQueue<string>();
 		Thread reader = new Thread(() => {
 			string line;
@@ -36,13 +39,26 @@ public static class Program
 			string command;
 			if (waitFrames > 0) {
 				waitFrames--;
-			} else if (input.TryDequeue(out command) && !Run(command.Trim().Split(' '), ref waitFrames)) {
-				return;
+			} else if (input.TryDequeue(out command) && !TryRun(command.Trim().Split(' '), ref waitFrames)) {
+				return 0;
 			}
 			long ahead = (long)(frames * 1000 * Time.deltaTime) - clock.ElapsedMilliseconds;
 			if (ahead > 0) {
 				Thread.Sleep((int)ahead);
 			}
+		}
+	}
+
+	/// <summary>
+	/// Runs a command; a missing or mistyped number answers with the usage line.
+	/// </summary>
+	private static bool TryRun(string[] words, ref int waitFrames)
+	{
+		try {
+			return Run(words, ref waitFrames);
+		} catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException) {
+			Console.WriteLine(USAGE);
+			return true;
 		}
 	}
 
@@ -70,7 +86,11 @@ public static class Program
 			Scene.StartStage(int.Parse(words[1]));
 			break;
 		case "buy":
-			typeof(IAPConnection).GetMethod(words[1]).Invoke(IAPConnection.GetInstance(), null);
+			MethodInfo buy = typeof(IAPConnection).GetMethod(words[1], Type.EmptyTypes);
+			if (buy == null) {
+				goto default;
+			}
+			buy.Invoke(IAPConnection.GetInstance(), null);
 			break;
 		case "interstitial":
 			AdBannerManager.GetInstance().ShowInterstitialAD();

@@ -47,14 +47,20 @@ public static class Scene
 	}
 
 	/// <summary>
-	/// Starts the stage and runs frames until its board is built and in place.
+	/// Starts the stage and runs frames until its board is built and in place; returns false, with
+	/// the stage being played kept, when there is no such stage.
 	/// </summary>
-	public static void StartStage(int stage)
+	public static bool StartStage(int stage)
 	{
+		int playing = UserManager.GetInstance().Stage;
 		UserManager.GetInstance().Stage = stage;
-		GameEngine.GetInstance().GameStart();
+		if (!GameEngine.GetInstance().GameStart()) {
+			UserManager.GetInstance().Stage = playing;
+			return false;
+		}
 		do {
 			Engine.Frame();
 		} while (!GameEngine.GetInstance().IsBoardSettled());
+		return true;
 	}
 }

@@ -199,15 +199,18 @@ public partial class GameEngine : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Clears any old board, loads UserManager.Stage and starts the cell-by-cell build.
+	/// Loads UserManager.Stage, clears any old board and starts the cell-by-cell build; returns
+	/// false, leaving the board as it was, when Stages.txt has no such stage.
 	/// </summary>
-	public void GameStart(){
+	public bool GameStart(){
+		if(!StageManager.GetInstance().LoadStage(UserManager.GetInstance().Stage)){
+			return false;
+		}
 		foreach(GameObject obj in allCubes){
 			Destroy(obj);
 		}
 		allCubes.Clear();
 		birthQueue.Clear();
-		StageManager.GetInstance().LoadStage(UserManager.GetInstance().Stage);
 		StageData data = StageData.GetInstance();
 		row = data.background.GetLength(0);
 		colum = data.background.GetLength(1);
@@ -231,6 +234,7 @@ public partial class GameEngine : MonoBehaviour {
 		_gameInitIndexX = _gameInitIndexY = _gameInitFrameIndex = 0;
 		GameView.GetInstance().score = 0;
 		ToState(1);
+		return true;
 	}
 
 	private bool InState(int state){

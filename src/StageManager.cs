@@ -24,15 +24,16 @@ public class StageManager : MonoBehaviour {
 		return _instance;
 	}
 
-	public void LoadStage(int stage){
+	public bool LoadStage(int stage){
 		StageData data = StageData.GetInstance();
 		if(!data.Load(stage)){
 			Debug.Log("StageManager no stage " + stage);
-			return;
+			return false;
 		}
 		_stageMode = data.mode;
 		_stageMoves = data.moves;
 		_background = (int[,])data.background.Clone();
+		return true;
 	}
 
 	public int StageMoves{

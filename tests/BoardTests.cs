@@ -71,6 +71,18 @@ public class BoardTests : GameTest
 	}
 
 	[Fact]
+	public void UnknownStageIsRefusedAndTheStagePlayedGoesOn()
+	{
+		Scene.StartStage(1);
+		int[,] before = (int[,])Game._data.Clone();
+		Assert.False(Scene.StartStage(9));
+		Assert.Contains("StageManager no stage 9", log.ToString());
+		Assert.Equal(1, UserManager.GetInstance().Stage);
+		Assert.Equal(before, Game._data);
+		Assert.True(PlayOneMove());
+	}
+
+	[Fact]
 	public void MatchingSwapSpendsAMoveThenTheColumnsFallAndRefill()
 	{
 		Scene.StartStage(1);
