@@ -368,7 +368,7 @@ public string GetHeroTip(int level)
 		}
 		if(level >= sputteringFactorLevel)
 		{
-			return sputteringAmt + (level - sputteringFactorLevel) * sputteringFactor;
+			return Math.Min(1f, sputteringAmt + (level - sputteringFactorLevel) * sputteringFactor);
 		}
 		return sputteringAmt;
 	}
